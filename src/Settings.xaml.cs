@@ -36,6 +36,11 @@ namespace WPFGUI
             this.ccEncoding.PrefferedEncoder  = this.settings.PrefferedEncoder;
             this.ccEncoding.Encoders          = this.settings.Encoders;
             this.ccOutputSettings.Settings    = this.settings.OutputSettings;
+
+            // A TabControl loads only the tab it shows, so the two controls are loaded here, and
+            // Save can read them although their tabs were never opened.
+            this.ccCrossfeeder.RaiseEvent(new RoutedEventArgs(FrameworkElement.LoadedEvent));
+            this.ccEncoding.RaiseEvent(new RoutedEventArgs(FrameworkElement.LoadedEvent));
         }
 
 

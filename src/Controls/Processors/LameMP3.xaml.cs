@@ -38,6 +38,7 @@ namespace WPFGUI.Controls.Processors
             // The combo box index is cast to and from MP3EncodingType, so its item order must
             // match the enum's values.
             this.cbTypeOfEncoding.SelectedIndex = (int)Encoder.EncType;
+            this.cbVBRQuality.SelectedIndex = Encoder.VBRQuality;
         }
 
         protected void bChooseEXEFilePath_Click(object source, RoutedEventArgs e)
