@@ -11,11 +11,12 @@ namespace WPFGUI
         #region IValueConverter Members
 
         /// <summary>
-        /// false maps to Collapsed, so the element also gives up its layout space.
+        /// false maps to Collapsed, so the element also gives up its layout space. A parameter
+        /// inverts the value: the "Custom settings" mark is shown while DefaultSettings is false.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            if ((bool)value)
+            if ((bool)value != (parameter != null))
                 return Visibility.Visible;
             else
                 return Visibility.Collapsed;
