@@ -312,7 +312,7 @@ namespace WPFGUI
 
                 // ContainerFromIndex returns null when no container exists yet for that row, and
                 // keyboard focus is then left where it was.
-                var selectedListBoxItem = this.lbTasks.ItemContainerGenerator.ContainerFromIndex(this.lbTasks.SelectedIndex); ;
+                var selectedListBoxItem = this.lbTasks.ItemContainerGenerator.ContainerFromIndex(this.lbTasks.SelectedIndex);
                 if (selectedListBoxItem != null)
                     Keyboard.Focus(selectedListBoxItem as IInputElement);
             }
