@@ -83,8 +83,7 @@ namespace WPFGUI.Controls
 
             // The panel is picked by display name. Any other name, "None" included, leaves the
             // placeholder empty.
-            var guiEncoder = (this.cbEncoder.SelectedItem as GUIEncoder).Name;
-            switch (guiEncoder)
+            switch ((this.cbEncoder.SelectedItem as GUIEncoder).Name)
             {
                 case "LAME MP3 Encoder":
                     EncodersPlaceholder.Children.Add(this.ucLameMp3);
